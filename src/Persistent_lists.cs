@@ -1,0 +1,433 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+
+/// <summary>
+/// One source's saved table. RowCount must match the 32 grid rows that packListData and
+/// unpackListData walk.
+/// </summary>
+public class DataRows32
+{
+  public const int RowCount = 32;
+  public DataRow[] Rows;
+
+  public DataRows32()
+  {
+    Rows = new DataRow[RowCount];
+  }
+}
+
+/// <summary>
+/// Index 0 is Source 1 and index 1 is Source 2. Entries stay null until they are deserialized or
+/// packListData fills them.
+/// </summary>
+public class ListData
+{
+  public DataRows32[] dataRows32Array;
+  public ListData()
+  {
+    // XmlSerializer needs this public parameterless constructor and public fields.
+    dataRows32Array = new DataRows32[2];
+  }
+}
+
+// panel should be added to a form or user control, and visibility set there.
+//  All action is automatic after that.
+internal class ListPanel : TableLayoutPanel
+{
+  private int selectedRow, selectedSource;
+  public ListData listData = new ListData();
+  public decimal selectedFrequency = 2400.0000m;
+  public decimal selectedAttenuation = 15.0m;
+  private bool valueChanged = false;
+
+  /// <summary>
+  /// Static, so a second ListPanel would replace the labels of the first.
+  /// </summary>
+  public static Label[] nameLabel = new Label[2];
+
+  DataGridView[] listGrid = new DataGridView[2];
+
+  XmlSerializer xmlser = new XmlSerializer(typeof(ListData));
+
+  public ListPanel()
+  {
+    ColumnCount = 2;
+
+    Dock = DockStyle.Fill;
+    AutoSize = true;
+    AutoSizeMode = AutoSizeMode.GrowAndShrink;
+    BorderStyle = BorderStyle.FixedSingle;
+    Padding = new System.Windows.Forms.Padding(Font.Height);
+    Margin = new System.Windows.Forms.Padding(Font.Height);
+
+    BackColor = Color.Ivory;
+
+    DoubleBuffered = true;
+
+    bool fileExists = true;
+    StreamReader sr = null;
+
+    // The file is looked up relative to the current working directory. If it is missing, the grid
+    // defaults below stay in place.
+    try
+    {
+      sr = new StreamReader("ListData.VL0");
+    }
+    catch
+    {
+      fileExists = false;
+    }
+
+    if (fileExists)
+    {
+      listData = (ListData)xmlser.Deserialize(sr);
+      sr.Close();
+    }
+
+    Label nameLabel2 = null;
+    // With ColumnCount 2, the order of Controls.Add places both labels in the first row and both
+    // grids in the second.
+    for (int i = 0; i < 2; i++)
+    {
+      nameLabel2 = new Label();
+      Controls.Add(nameLabel2);
+      nameLabel2.Text = "Source " + (i+1).ToString();
+      nameLabel2.AutoSize = true;
+      nameLabel2.Width = 320;
+      nameLabel2.Anchor = AnchorStyles.Left | AnchorStyles.Right;
+      nameLabel2.TextAlign = ContentAlignment.MiddleCenter;
+      nameLabel2.BackColor = MainForm.labelColor;
+      nameLabel2.ForeColor = Color.White;
+
+      nameLabel[i] = nameLabel2;
+    }
+
+    for (int j = 0; j < 2; j++)
+    {
+      DataGridView listGrid2 = new DataGridView();
+      Controls.Add(listGrid2);
+
+      listGrid2.Height = 500;
+
+      // Tag holds the 1-based source number. Handlers read it back as the source, and subtract one
+      // to index arrays.
+      listGrid2.Tag = j + 1;
+      // This name is passed on to Program.sendCommand.
+      listGrid2.Name = "List";
+
+      listGrid2.RowsDefaultCellStyle.BackColor = Color.Ivory;
+      listGrid2.AlternatingRowsDefaultCellStyle.BackColor = Color.AntiqueWhite;
+
+      listGrid2.RowHeadersWidthSizeMode = DataGridViewRowHeadersWidthSizeMode.AutoSizeToDisplayedHeaders;
+      listGrid2.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+      listGrid2.AllowUserToAddRows = false;
+      listGrid2.AllowUserToDeleteRows = false;
+
+      DataGridViewTextBoxColumn column0 = new DataGridViewTextBoxColumn();
+      string headerStr;
+      column0.HeaderText = headerStr = "Freq";
+      column0.Name = headerStr;
+      column0.ValueType = typeof(decimal);
+      column0.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+      listGrid2.Columns.Add(column0);
+
+      DataGridViewTextBoxColumn column1 = new DataGridViewTextBoxColumn();
+      listGrid2.Columns.Add(column1);
+      column1.HeaderText = headerStr = "Actual";
+      column1.Name = headerStr;
+      column1.ValueType = typeof(decimal);
+      column1.ReadOnly = true;
+      column1.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+
+      DataGridViewTextBoxColumn column2 = new DataGridViewTextBoxColumn();
+      column2.HeaderText = headerStr = "Atten";
+      column2.Name = headerStr;
+      listGrid2.Columns.Add(column2);
+      column2.ValueType = typeof(decimal);
+      column2.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+
+      DataGridViewButtonColumn column3 = new DataGridViewButtonColumn();
+      column3.HeaderText = headerStr = "Select";
+      column3.Name = headerStr;
+      listGrid2.Columns.Add(column3);
+      column3.DefaultCellStyle.ForeColor = Color.Aquamarine;
+      column3.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+
+      // Rows start at 2400.0000 and step by 0.1, so row 32 is 2403.1000. Every row starts at 15.0
+      // attenuation, and the Select column shows the row number.
+      decimal defaultFreq = 2400.0000m;
+      for (int i = 0; i < 32; i++)
+      {
+        listGrid2.Rows.Add(defaultFreq, "", 15.0m, (i + 1));
+        defaultFreq += 0.100m;
+      }
+
+      listGrid2.Width = listGrid2.PreferredSize.Width;
+
+      // Handlers are attached only after the default rows are added, so filling the grid sends no
+      // commands.
+      listGrid2.DataError += new DataGridViewDataErrorEventHandler(grid_DataError);
+      listGrid2.CellClick += new DataGridViewCellEventHandler(grid_CellClick);
+      listGrid2.CellValueChanged += new DataGridViewCellEventHandler(grid_CellValueChanged);
+
+      listGrid[j] = listGrid2;
+    }
+
+    // Handlers are already attached here, so each loaded value raises CellValueChanged and sends a
+    // command unless Program.suppressEvents is set.
+    if (fileExists)
+    {
+      // convert list data into grid display
+      unpackListData();
+    }
+  }
+
+  // called when form closing or saving parameters
+  protected override void OnValidated(EventArgs e)
+  {
+    // Writes only after an edit, then clears the flag so that the next validation does not rewrite
+    // an unchanged file.
+    if (!valueChanged)
+      return;
+
+    int hr = SaveListValues("ListData.VL0");
+    valueChanged = false;
+  }
+
+  private void grid_CellValueChanged(object sender, DataGridViewCellEventArgs args)
+  {
+    // Writing attenCell.Value below raises this event again. The flag makes that inner call return
+    // at once.
+    if (Program.suppressEvents)
+      return;
+    bool temp = Program.suppressEvents;
+    Program.suppressEvents = true;
+
+    DataGridView listGrid = (DataGridView)sender;
+    int sourceIndex = (int)listGrid.Tag;
+
+    DataGridViewRow row;
+    row = listGrid.Rows[args.RowIndex];
+    decimal freq = -1.0m;
+    decimal attenuation = -1.0m;
+
+    valueChanged = true;
+
+    if (args.ColumnIndex == listGrid.Columns["Atten"].Index)
+    {
+      DataGridViewCell attenCell = listGrid[args.ColumnIndex, args.RowIndex];
+      decimal attenValue = (decimal)attenCell.Value;
+      // Rounds to the nearest half step: 12.3 gives 24.6, then 25, then 12.5. Decimal.Round rounds
+      // halves to even, so 12.25 gives 24.5, then 24, then 12.0.
+      attenCell.Value = Decimal.Round((attenValue + attenValue)) / 2m;
+    }
+
+    freq = (decimal)row.Cells[0].Value;
+    attenuation = (decimal)row.Cells[2].Value;
+
+    // For example, row index 2 on source 1 gives "Source 1 ; List 3 2400.2000 15.0".
+    string command = string.Format("Source {0} ; List {1} {2} {3}", sourceIndex, args.RowIndex + 1, freq, attenuation);
+    Program.sendCommand(sourceIndex, command, listGrid.Name);
+
+    // Restores the saved flag, which is always false here because of the early return above.
+    Program.suppressEvents = temp;
+  }
+
+  private void grid_DataError(object sender, DataGridViewDataErrorEventArgs args)
+  {
+    // clear the previous error mssage
+    DataGridView listGrid = (DataGridView)sender;
+    DataGridViewRow row = listGrid.Rows[args.RowIndex];
+    string Msg = "";
+    Program.Status = Msg;
+    row.ErrorText = Msg;
+
+    // Only check columns that expect decimals
+    DataGridViewColumn column = listGrid.Columns[args.ColumnIndex];
+    if (column.ValueType != typeof(decimal))
+      return;
+
+    DataGridViewCell cell = listGrid[args.ColumnIndex, args.RowIndex];
+
+    Msg = "Entry must be a decimal number";
+    Program.Status = Msg;
+    cell.ErrorText = Msg;
+    // Cancel keeps the invalid text from being committed, so the cell stays in edit until the user
+    // corrects it.
+    args.ThrowException = false;
+    args.Cancel = true;
+
+  }
+
+  private void grid_CellClick(object obj, DataGridViewCellEventArgs args)
+  {
+    DataGridView listGrid = (DataGridView)obj;
+
+    if (args.ColumnIndex != listGrid.Columns["Select"].Index)
+      return;
+
+    selectedSource = (int)listGrid.Tag;
+    int sourceIndex = selectedSource - 1;
+    selectedRow = args.RowIndex;
+    int column = args.ColumnIndex;
+
+    DataGridViewRow row;
+    row = listGrid.Rows[selectedRow];
+    DataGridViewCell cell = row.Cells["Freq"];
+    // Only copies the row into the main form's boxes. Any command comes from those boxes.
+    selectedFrequency = (decimal)cell.Value;
+    cell = row.Cells["Atten"];
+    selectedAttenuation = (decimal)cell.Value;
+
+    Program.mainForm.CW_panel.freqBox[selectedSource-1].Value = selectedFrequency;
+    Program.mainForm.powerPanel.attenuatorBox[selectedSource-1].Value = selectedAttenuation;
+  }
+
+  /// <summary>
+  /// The handler is detached during this bulk refresh so that values read from the device are not
+  /// sent back as commands. The read-only Actual column is also set here.
+  /// </summary>
+  public void updateList()
+  {
+    for (int source = 0; source < 2; source++)
+    {
+      var grid = listGrid[source];
+
+      grid.CellValueChanged -= grid_CellValueChanged;
+
+      for (int row = 0; row < 32; row++)
+      {
+        DataGridViewRow row2 = (DataGridViewRow)grid.Rows[row];
+        row2.Cells[0].Value = Program.regReader.listFreq[source, row];
+        row2.Cells[1].Value = Program.regReader.listFreqActual[source, row];
+        row2.Cells[2].Value = Program.regReader.listAtten[source, row];
+      }
+
+      grid.CellValueChanged += grid_CellValueChanged;
+    }
+  }
+
+  // called from alarm panel to update actual frequency readout
+  public void updateList(int source, int rowNum, decimal actualFreq)
+  {
+    // source and rowNum are 1-based.
+    DataGridView listGrid = this.listGrid[source-1];
+    listGrid.Rows[rowNum-1].Cells[1].Value = actualFreq;
+  }
+
+  /// <summary>
+  /// Always returns 0 and overwrites the file. packListData must run first so that the grids'
+  /// current values are what gets saved.
+  /// </summary>
+  private int SaveListValues(string fileName)
+  {
+    XmlSerializer xmlser = new XmlSerializer(typeof(ListData));
+    packListData();
+    StreamWriter sw = new StreamWriter(fileName);
+    xmlser.Serialize(sw, listData);
+    sw.Close();
+
+    return 0;
+  }
+
+  /// <summary>
+  /// Creates any missing table, so a panel started without a saved file can still be saved.
+  /// </summary>
+  public void packListData()
+  {
+    DataGridViewRow row2;
+    decimal freq, attenuation;
+
+    for (int source = 0; source < 2; source++)
+    {
+      var grid = listGrid[source];
+      if (listData.dataRows32Array[source] == null)
+        listData.dataRows32Array[source] = new DataRows32();
+      DataRows32 list = listData.dataRows32Array[source];
+
+      for (int row = 0; row < 32; row++)
+      {
+        row2 = (DataGridViewRow)grid.Rows[row];
+        freq = (decimal)row2.Cells["Freq"].Value;
+        attenuation = (decimal)row2.Cells["Atten"].Value;
+
+        list.Rows[row].Freq = freq;
+        list.Rows[row].Atten = attenuation;
+      }
+    }
+  }
+
+  /// <summary>
+  /// Expects the loaded data to hold both tables with 32 rows each.
+  /// </summary>
+  public void unpackListData()
+  {
+    DataGridViewRow row2;
+
+    for (int source = 0; source < 2; source++)
+    {
+      var grid = listGrid[source];
+      DataRows32 rowArray = listData.dataRows32Array[source];
+
+      for (int row = 0; row < 32; row++)
+      {
+        DataRow row3 = rowArray.Rows[row];
+        row2 = grid.Rows[row];
+        row2.Cells["Freq"].Value = row3.Freq;
+        row2.Cells["Atten"].Value = row3.Atten;
+      }
+    }
+  }
+
+  // called from Main; manages transfer of data from the GUI to the hardware
+  public int writeRegisters()
+  {
+    // Resends only rows whose requested frequency differs from the Actual column, or whose
+    // attenuation is not 15.0. Returns how many commands were sent.
+    bool temp = Program.suppressEvents;
+    DataGridView listGrid;
+    DataGridViewRow row;
+    int toggleTemp = 0;
+    bool debug = false;
+
+    string argument = "";
+
+    // Set for the whole loop and restored afterwards.
+    Program.suppressEvents = true;
+
+    for (int i = 0; i < 2; i++)
+    {
+      listGrid = (DataGridView)this.listGrid[i];
+
+      for (int j = 0; j < 32; j++)
+      {
+        row = (DataGridViewRow)listGrid.Rows [j];
+        decimal b1 = (decimal)row.Cells[0].Value;
+        decimal b2 = (decimal)row.Cells[1].Value;
+        decimal b3 = (decimal)row.Cells[2].Value;
+        if (((decimal)row.Cells[0].Value != (decimal)row.Cells[1].Value)
+          || (decimal)row.Cells[2].Value != 15.0m)
+        {
+          if (debug)
+            Console.WriteLine("Req Freq = {0}, Actual = {1}", (decimal)row.Cells[0].Value,
+              (decimal)row.Cells[1].Value);
+
+          int source2 = i + 1;
+          int list = j + 1;
+          argument = string.Format("Source {0} ; List {1} {2} {3}",
+              source2, list, (decimal)row.Cells[0].Value, row.Cells["Atten"].Value);
+          Program.sendCommand(source2, argument, listGrid.Name);
+          toggleTemp++;
+        }
+      }
+    }
+
+    Program.suppressEvents = temp;
+
+    return toggleTemp;
+  }
+}
