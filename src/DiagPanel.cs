@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using V5009CM;
 
 
 /// <summary>
@@ -175,6 +176,7 @@ class DiagPanel : TableLayoutPanel {
             // Channel 1 starts at "Integer" and channel 2 at "Fraction" until initializeRegisters
             // loads the read-back values.
             ctrl.SelectedIndex = i;
+            ctrl.MaxIndex = 1;
             ctrl.WriteRegisters = false;
             ctrl.SelectionChangeCommitted += ComboBox_SelectionChangeCommitted;
             lockDetectFcnBox[i] = ctrl;

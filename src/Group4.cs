@@ -18,6 +18,13 @@ class MyComboBox : ComboBox {
 		MaxIndex = 0;
 	}
 	
+	/// <summary>
+	/// Sends the current selection through the panel's handler, as a user's choice would.
+	/// </summary>
+	public void writeRegister() {
+		OnSelectionChangeCommitted(EventArgs.Empty);
+	}
+
 	public int Requested {
 		get { return requested; }
 		set {

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Drawing;
@@ -247,5 +248,26 @@ class MyMenuStrip : System.Windows.Forms.MenuStrip
     private void HelpAbout_Click(object sender, EventArgs e)
     {
         new AboutDialog().ShowDialog();
+    }
+
+    /// <summary>
+    /// Asks for a config file with strFilter; null when the dialog is cancelled.
+    /// </summary>
+    public string configFileName(FileDialog dialog)
+    {
+        dialog.Filter = strFilter;
+        return (dialog.ShowDialog() == DialogResult.OK) ? dialog.FileName : null;
+    }
+
+    public void saveConfig(string fileName, AllState state)
+    {
+        using (StreamWriter sw = new StreamWriter(fileName))
+            xmlser.Serialize(sw, state);
+    }
+
+    public AllState loadConfig(string fileName)
+    {
+        using (StreamReader sr = new StreamReader(fileName))
+            return (AllState)xmlser.Deserialize(sr);
     }
 } // MyMenuStrip

@@ -28,6 +28,15 @@ class MyTextBox : TextBox
     }
 
     /// <summary>
+    /// Sends the current text through the panel's Validated handler, as an edit would.
+    /// </summary>
+    public void writeRegister()
+    {
+        changed = true;
+        OnValidated(System.EventArgs.Empty);
+    }
+
+    /// <summary>
     /// Enter moves focus to the next control like Tab, so an entry is committed without a beep.
     /// </summary>
     protected override void OnKeyDown(KeyEventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using V5009CM;
 
 /// <summary>
 /// Reference-clock panel laid out as a six-column grid; labels and controls are added in reading

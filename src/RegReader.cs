@@ -299,6 +299,7 @@ public class RegReader
 			}
 			if(errCount > 2)
 				MessageBox.Show(string.Format("Total errors = {0}", errCount), "Unexpected output from Read-Registers");
+			extractRegisterValues();
 			Program.mainForm.displayActuals();
 			Program.suppressTimer = timerWasSuppressed;
 		}
@@ -314,7 +315,7 @@ public class RegReader
 		// A null separator array splits on any whitespace, and RemoveEmptyEntries drops runs of
 		// blanks, so field positions count only non-empty tokens.
 		var parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-		switch (parts[0].ToUpper())
+		switch (parts.Length == 0 ? "" : parts[0].ToUpper())
 		{
 			case "DALL":
 				break;

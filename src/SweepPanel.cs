@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
+using V5009CM;
 
 /// <summary>
 /// Six-column grid of sweep settings for both sources; controls are added row by row, so the order

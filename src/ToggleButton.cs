@@ -36,6 +36,14 @@ class ToggleButton : CheckBox
         WriteRegisters = true;
     }
 
+    /// <summary>
+    /// Sends the current state through the panel's CheckedChanged handler, as a click would.
+    /// </summary>
+    public void writeRegister()
+    {
+        OnCheckedChanged(EventArgs.Empty);
+    }
+
     public int Value
     {
         set

@@ -48,6 +48,14 @@ namespace V5009CM
             }
         }
 
+        /// <summary>
+        /// Sends the current value through the panel's ValueChanged handler, as a change would.
+        /// </summary>
+        public void writeRegister()
+        {
+            OnValueChanged(EventArgs.Empty);
+        }
+
         // Maintain a copy of the value on file
 
         public decimal Requested
