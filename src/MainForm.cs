@@ -89,7 +89,7 @@ class MainForm : Form
         };
         Program.regReader.ListChange += (sender, e) => listPanel.updateList();
 
-        statusLine.Status1 = Program.sp.IsOpen ? "Serial " + Program.sp.serialNumber : "No unit: replies from files";
+        showUnit();
 
         statusTimer.Interval = 5000;
         statusTimer.Tick += (sender, e) =>
@@ -98,6 +98,11 @@ class MainForm : Form
                 Program.regReader.StatusQuery(true);
         };
         statusTimer.Start();
+    }
+
+    private void showUnit()
+    {
+        statusLine.Status1 = Program.sp.IsOpen ? "Serial " + Program.sp.serialNumber : "No unit: replies from files";
     }
 
     /// <summary>
@@ -132,17 +137,26 @@ class MainForm : Form
     {
         Program.regReader.DallQuery();
         if (Program.regReader.firstUpdate)
-        {
-            bool suppress = Program.suppressEvents;
-            Program.suppressEvents = true;
-            CW_panel.initializeRegisters();
-            modePanel.initializeRegisters();
-            powerPanel.initializeRegisters();
-            refPanel.initializeRegisters();
-            sweepPanel.initializeRegisters();
-            Program.suppressEvents = suppress;
-        }
+            initializeRegisters(false);
         Program.regReader.ListQuery();
+    }
+
+    /// <summary>
+    /// Puts the requested values into the panels' controls, sending nothing; the Diagnostic panel
+    /// takes its values from config files alone.
+    /// </summary>
+    private void initializeRegisters(bool diagnostic)
+    {
+        bool suppress = Program.suppressEvents;
+        Program.suppressEvents = true;
+        CW_panel.initializeRegisters();
+        modePanel.initializeRegisters();
+        powerPanel.initializeRegisters();
+        refPanel.initializeRegisters();
+        if (diagnostic)
+            diagPanel.initializeRegisters();
+        sweepPanel.initializeRegisters();
+        Program.suppressEvents = suppress;
     }
 
     /// <summary>
@@ -208,17 +222,7 @@ class MainForm : Form
             else if (control is ToggleButton toggle) toggle.Requested = int.Parse(setting.Value);
             else ((MyTextBox)control).Requested = setting.Value;
         }
-
-        bool suppress = Program.suppressEvents;
-        Program.suppressEvents = true;
-        CW_panel.initializeRegisters();
-        modePanel.initializeRegisters();
-        powerPanel.initializeRegisters();
-        refPanel.initializeRegisters();
-        diagPanel.initializeRegisters();
-        sweepPanel.initializeRegisters();
-        Program.suppressEvents = suppress;
-
+        initializeRegisters(true);
         writeRegisters();
     }
 
@@ -275,7 +279,7 @@ class MainForm : Form
             case "Select":
                 Program.sp.Close();
                 Program.sp = new DLLport((string)item.Tag);
-                statusLine.Status1 = Program.sp.IsOpen ? "Serial " + Program.sp.serialNumber : "No unit: replies from files";
+                showUnit();
                 readRegisters();
                 break;
         }
