@@ -10,21 +10,6 @@ namespace FTD2XX_NET
     /// declared, or the stack is left unbalanced after every call.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    private delegate FT_STATUS tFT_CreateDeviceInfoList(ref uint numdevs);
-
-    /// <summary>
-    /// serialnumber must hold 16 bytes and description 64; both come back as NUL-ended text.
-    /// </summary>
-    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    private delegate FT_STATUS tFT_GetDeviceInfoDetail(uint index, ref uint flags, ref uint chiptype, ref uint id, ref uint locid, byte[] serialnumber, byte[] description, ref IntPtr ftHandle);
-
-    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    private delegate FT_STATUS tFT_GetQueueStatus(IntPtr ftHandle, ref uint lpdwAmountInRxQueue);
-
-    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    private delegate FT_STATUS tFT_Close(IntPtr ftHandle);
-
-    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
     private delegate FT_STATUS tFT_Open(uint index, ref IntPtr ftHandle);
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
@@ -129,5 +114,20 @@ namespace FTD2XX_NET
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
     private delegate FT_STATUS tFT_WriteEE(IntPtr ftHandle, uint dwWordOffset, ushort wValue);
+
+    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+    private delegate FT_STATUS tFT_CreateDeviceInfoList(ref uint numdevs);
+
+    /// <summary>
+    /// serialnumber must hold 16 bytes and description 64; both come back as NUL-ended text.
+    /// </summary>
+    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+    private delegate FT_STATUS tFT_GetDeviceInfoDetail(uint index, ref uint flags, ref uint chiptype, ref uint id, ref uint locid, byte[] serialnumber, byte[] description, ref IntPtr ftHandle);
+
+    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+    private delegate FT_STATUS tFT_GetQueueStatus(IntPtr ftHandle, ref uint lpdwAmountInRxQueue);
+
+    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+    private delegate FT_STATUS tFT_Close(IntPtr ftHandle);
   }
 }
