@@ -316,7 +316,9 @@ internal class ListPanel : TableLayoutPanel
   {
     // source and rowNum are 1-based.
     DataGridView listGrid = this.listGrid[source-1];
+    listGrid.CellValueChanged -= grid_CellValueChanged;
     listGrid.Rows[rowNum-1].Cells[1].Value = actualFreq;
+    listGrid.CellValueChanged += grid_CellValueChanged;
   }
 
   /// <summary>
