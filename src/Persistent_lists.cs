@@ -267,7 +267,8 @@ internal class ListPanel : TableLayoutPanel
   {
     DataGridView listGrid = (DataGridView)obj;
 
-    if (args.ColumnIndex != listGrid.Columns["Select"].Index)
+    // A click on the column header comes with row index -1.
+    if (args.ColumnIndex != listGrid.Columns["Select"].Index || args.RowIndex < 0)
       return;
 
     selectedSource = (int)listGrid.Tag;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -170,6 +171,11 @@ public class CommandTests
         MainForm form = Run.Start();
         DataGridView grid = Run.Grid(1);
         form.Show();
+
+        // A click on the Select header copies no row: Windows raises CellClick with row -1, Mono
+        // does not, so the panel's handler is called as Windows would.
+        Assert.Empty(Run.Sent(() => typeof(ListPanel).GetMethod("grid_CellClick", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(form.listPanel, new object[] { grid, new DataGridViewCellEventArgs(3, -1) })));
 
         string[] sent = Run.Sent(() => grid.Rows[1].Cells["Atten"].Value = 12.3m);
         Assert.Equal(new[] { "Source 1 ; List 2 2400.500000 12.5", "DALL" }, sent);
