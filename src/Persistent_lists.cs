@@ -132,6 +132,8 @@ internal class ListPanel : TableLayoutPanel
       column0.HeaderText = headerStr = "Freq";
       column0.Name = headerStr;
       column0.ValueType = typeof(decimal);
+      // With no null text, a cleared cell is an invalid entry for grid_DataError, not a null value.
+      column0.DefaultCellStyle.NullValue = null;
       column0.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
       listGrid2.Columns.Add(column0);
 
@@ -148,6 +150,7 @@ internal class ListPanel : TableLayoutPanel
       column2.Name = headerStr;
       listGrid2.Columns.Add(column2);
       column2.ValueType = typeof(decimal);
+      column2.DefaultCellStyle.NullValue = null;
       column2.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
 
       DataGridViewButtonColumn column3 = new DataGridViewButtonColumn();
