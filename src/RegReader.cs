@@ -259,8 +259,7 @@ public class RegReader
 		string s;
 		if (Program.suppressDall) return;
 		s = "";
-		// The timer flag is saved so polling stays off during the exchange; it is restored only
-		// when the reply was long enough to parse.
+		// The timer flag is saved so polling stays off during the exchange, and restored after it.
 		bool timerWasSuppressed = Program.suppressTimer;
 		int errCount = 0;
 		Program.suppressTimer = true;
@@ -301,8 +300,8 @@ public class RegReader
 				MessageBox.Show(string.Format("Total errors = {0}", errCount), "Unexpected output from Read-Registers");
 			extractRegisterValues();
 			Program.mainForm.displayActuals();
-			Program.suppressTimer = timerWasSuppressed;
 		}
+		Program.suppressTimer = timerWasSuppressed;
 	}
 
 

@@ -62,6 +62,8 @@ public class StartTests
         MainForm form = Run.Start(withData: false);
 
         Assert.False(Program.regReader.firstUpdate);
+        // The failed read leaves status polling on.
+        Assert.False(Program.suppressTimer);
         Assert.Equal(RegReader.freqDefault[1], form.CW_panel.freqBox[1].Value);
         Assert.Equal(2400m, Run.Grid(1).Rows[0].Cells["Freq"].Value);
         Assert.Equal("No unit: replies from files", form.statusLine.Items[0].Text);
