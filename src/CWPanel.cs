@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Drawing;
 using V5009CM;
@@ -230,7 +231,7 @@ class CWPanel : System.Windows.Forms.TableLayoutPanel
         int tag = (int)control.Tag;
 
         // Command form is "Source <n> ; <NAME> <value>", using the box Name as the keyword.
-        string command = "Source " + tag + " ; " + control.Name + " " + control.Value;
+        string command = "Source " + tag + " ; " + control.Name + " " + control.Value.ToString(CultureInfo.InvariantCulture);
 
         switch (control.Name)
         {

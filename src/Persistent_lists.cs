@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -233,7 +234,7 @@ internal class ListPanel : TableLayoutPanel
     attenuation = (decimal)row.Cells[2].Value;
 
     // For example, row index 2 on source 1 gives "Source 1 ; List 3 2400.2000 15.0".
-    string command = string.Format("Source {0} ; List {1} {2} {3}", sourceIndex, args.RowIndex + 1, freq, attenuation);
+    string command = string.Format(CultureInfo.InvariantCulture, "Source {0} ; List {1} {2} {3}", sourceIndex, args.RowIndex + 1, freq, attenuation);
     Program.sendCommand(sourceIndex, command, listGrid.Name);
 
     // Restores the saved flag, which is always false here because of the early return above.
@@ -424,7 +425,7 @@ internal class ListPanel : TableLayoutPanel
 
           int source2 = i + 1;
           int list = j + 1;
-          argument = string.Format("Source {0} ; List {1} {2} {3}",
+          argument = string.Format(CultureInfo.InvariantCulture, "Source {0} ; List {1} {2} {3}",
               source2, list, (decimal)row.Cells[0].Value, row.Cells["Atten"].Value);
           Program.sendCommand(source2, argument, listGrid.Name);
           toggleTemp++;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Drawing;
 using System.Windows.Forms;
 using V5009CM;
@@ -211,11 +212,11 @@ class RefPanel : TableLayoutPanel {
         switch (box.Name) {
             case "REF":
                 // Example: a value of 10 gives "REFERENCE 10M", the value taken in MHz.
-                command = String.Format("REFERENCE {0}M", value);
+                command = String.Format(CultureInfo.InvariantCulture, "REFERENCE {0}M", value);
                 break;
             case "PFD":
                 // Example: channel 2 at 40 MHz gives "Source 2 ; PFD 40".
-                command = String.Format("Source {0} ; PFD {1}", tag, value);
+                command = String.Format(CultureInfo.InvariantCulture, "Source {0} ; PFD {1}", tag, value);
                 break;
             default:
                 Program.reportError(String.Format("Ref Panel: {0}: Unknown NumberBox", box.Name));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 
@@ -138,11 +139,11 @@ public class RegReader
 	private decimal parseMegaherz(string input, string units)
 	{
 
-		// Parsing first uses the current culture and then retries with the dot replaced by a
-		// comma. On failure or unknown units it returns -1, so callers cannot tell an error from a
-		// real value of -1.
+		// The unit writes a dot, so parsing first uses the invariant culture and then retries in
+		// the current culture with the dot replaced by a comma. On failure or unknown units it
+		// returns -1, so callers cannot tell an error from a real value of -1.
 		decimal val = -1;
-		if (!decimal.TryParse(input, out val))
+		if (!decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out val))
 		{
 			string fixedInput = input.Replace('.', ',');
 			if (!decimal.TryParse(fixedInput, out val))
@@ -168,7 +169,7 @@ public class RegReader
 	private decimal parseDecimal(string input)
 	{
 		decimal val;
-		if (decimal.TryParse(input, out val))
+		if (decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out val))
 			return val;
 		else
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Drawing;
 using V5009CM;
@@ -449,7 +450,7 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
         int index = tag - 1;
 
         // Command form is "Source <n> ; <NAME> <value>", using the box Name as the keyword.
-        string command = "Source " + tag + " ; " + control.Name + " " + nval;
+        string command = "Source " + tag + " ; " + control.Name + " " + nval.ToString(CultureInfo.InvariantCulture);
 
         switch (control.Name)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -163,6 +164,22 @@ public class CommandTests
 
         Assert.Equal(new[] { "Source 1 ; STEP 5 MHz", "Source 1 ; INTFRAC 1", "Source 1 ; RUN", "Source 2 ; TRGR" }, sent);
         Assert.Equal(1, form.CW_panel.FracIntBox[0].SelectedIndex);
+
+        // Under a culture with a decimal comma the unit's dots are read, and dots are sent.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Run.Click("ReadRegs");
+            Assert.Equal(1m, sweep.sweepRateBox[0].Value);
+            Program.suppressDall = true;
+            Assert.Equal(new[] { "Source 1 ; STEP 0.5 MHz" }, Run.Sent(() => sweep.sweepStepBox[0].Value = 0.5m));
+        }
+        finally
+        {
+            Program.suppressDall = false;
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

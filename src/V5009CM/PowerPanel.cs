@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace V5009CM
@@ -139,7 +140,7 @@ namespace V5009CM
                     // Writing back a value that differs raises ValueChanged again, this time with
                     // the already-snapped value, which then stays the same.
                     nb.Value = value;
-                    cmdString = String.Format("Source {0} ; Attenuator {1}", src, value);
+                    cmdString = String.Format(CultureInfo.InvariantCulture, "Source {0} ; Attenuator {1}", src, value);
                     break;
 
                 default:
