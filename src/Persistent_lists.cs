@@ -72,8 +72,8 @@ internal class ListPanel : TableLayoutPanel
     bool fileExists = true;
     StreamReader sr = null;
 
-    // The file is looked up relative to the current working directory. If it is missing, the grid
-    // defaults below stay in place.
+    // The file is looked up relative to the current working directory. If it is missing or cannot
+    // be read, the grid defaults below stay in place.
     try
     {
       sr = new StreamReader("ListData.VL0");
@@ -85,7 +85,14 @@ internal class ListPanel : TableLayoutPanel
 
     if (fileExists)
     {
-      listData = (ListData)xmlser.Deserialize(sr);
+      try
+      {
+        listData = (ListData)xmlser.Deserialize(sr);
+      }
+      catch
+      {
+        fileExists = false;
+      }
       sr.Close();
     }
 
