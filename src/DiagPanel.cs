@@ -286,15 +286,15 @@ class DiagPanel : TableLayoutPanel {
         lbl.Anchor = AnchorStyles.Right;
 
         for (i = 0; i < 2; i++) {
+            // Fills the setting column, which this row lacks, so the read-back labels stay aligned
+            // with the other rows.
+            lbl = new MyLabel("", this);  // blank space
+
             Label c = new Label();
             Controls.Add(c);
             c.Text = "n/a";
             c.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             feedBackActual[i] = c;
-
-            // Fills the setting column, which this row lacks, so the read-back labels stay aligned
-            // with the other rows.
-            lbl = new MyLabel("", this);  // blank space
 
             if (i == 0) {
                 lbl = new Label();
