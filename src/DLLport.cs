@@ -345,8 +345,7 @@ internal class DLLport : FTDI
     // write to log file also
     if (Program.logFile != null)
       if (Program.logFile.IsOpen)
-        if (Program.useConsole)
-          Program.logFile.WriteLine(S);
+        Program.logFile.WriteLine(S);
 
     return S;
   }
@@ -357,6 +356,8 @@ internal class DLLport : FTDI
 
     // Note that the Write method is overloaded, so can write string or byte array data
     FT_STATUS ftStatus = Write(text + NewLine, text.Length + 1, ref numBytesWritten);
+    if (ftStatus != FT_STATUS.FT_OK)
+      Program.reportError("Failed to write data (error " + ftStatus.ToString() + ")");
   }
 
   //============================================================================
