@@ -85,12 +85,12 @@ class DiagPanel : TableLayoutPanel {
             NumberBox y = new NumberBox();
             Controls.Add(y);
             y.Increment = 1;
-            y.Minimum = 0;
-            y.Maximum = 3;
+            y.Minimum = RegReader.rfPowerLevelMin;
+            y.Maximum = RegReader.rfPowerLevelMax;
             y.DecimalPlaces = 0;
             y.Tag = (object)(i + 1);
             y.Name = "PLEVEL";
-            y.Value = 3;
+            y.Value = RegReader.rfPowerLevelMax;
             y.ValueChanged += NumberBox_ValueChanged;
             rfLevelBox[i] = y;
 
@@ -115,10 +115,10 @@ class DiagPanel : TableLayoutPanel {
             y.Name = "CP";        // Used in NumberBox_ValueChanged
             y.Tag = (object)(i + 1);
             y.DecimalPlaces = 0;
-            y.Minimum = 0;
-            y.Maximum = 15;
-            y.Increment = 1;
-            y.Value = 7;
+            y.Minimum = RegReader.chargePumpMin;
+            y.Maximum = RegReader.chargePumpMax;
+            y.Increment = RegReader.chargePumpIncr;
+            y.Value = RegReader.chargePumpDefault;
             y.ValueChanged += NumberBox_ValueChanged;
             chargePumpCurrentBox[i] = y;
 
@@ -143,7 +143,7 @@ class DiagPanel : TableLayoutPanel {
             ctrl.Name = "MUXOUT";
             ctrl.Tag = (object)(i + 1);
             foreach (string s in RegReader.MUX_Options) ctrl.Items.Add(s);
-            ctrl.SelectedIndex = 6;       // 6=DVDD
+            ctrl.SelectedIndex = RegReader.MuxDefault;
             ctrl.WriteRegisters = false;  // Don't write to FPGA
             ctrl.MaxIndex = RegReader.MUX_Options.Length - 1;
 
@@ -265,7 +265,7 @@ class DiagPanel : TableLayoutPanel {
             // Twelve-bit range, 0 to 4095.
             y.Maximum = 4095;
             y.Increment = 1;
-            y.Value = 1;
+            y.Value = RegReader.clockDividerDefault;
             y.WriteRegisters = false;
             y.ValueChanged += NumberBox_ValueChanged;
             clockDividerBox[i] = y;
@@ -321,9 +321,9 @@ class DiagPanel : TableLayoutPanel {
         refTrim10Box.Tag = (object)(-1);  // Indicates not a DPLL
         refTrim10Box.Increment = 1;
         // Ten-bit signed range, -512 to 511.
-        refTrim10Box.Minimum = -512;
-        refTrim10Box.Maximum = 511;
-        refTrim10Box.Value = 0;
+        refTrim10Box.Minimum = RegReader.refTrim10Min;
+        refTrim10Box.Maximum = RegReader.refTrim10Max;
+        refTrim10Box.Value = RegReader.refTrim10Default;
         refTrim10Box.ValueChanged += NumberBox_ValueChanged;
         SetColumnSpan(refTrim10Box, 2);
 

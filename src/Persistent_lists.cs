@@ -42,7 +42,7 @@ internal class ListPanel : TableLayoutPanel
   private int selectedRow, selectedSource;
   public ListData listData = new ListData();
   public decimal selectedFrequency = 2400.0000m;
-  public decimal selectedAttenuation = 15.0m;
+  public decimal selectedAttenuation = RegReader.attenDefault;
   private bool valueChanged = false;
 
   /// <summary>
@@ -171,9 +171,9 @@ internal class ListPanel : TableLayoutPanel
       // Rows start at 2400.0000 and step by 0.1, so row 32 is 2403.1000. Every row starts at 15.0
       // attenuation, and the Select column shows the row number.
       decimal defaultFreq = 2400.0000m;
-      for (int i = 0; i < 32; i++)
+      for (int i = 0; i < DataRows32.RowCount; i++)
       {
-        listGrid2.Rows.Add(defaultFreq, "", 15.0m, (i + 1));
+        listGrid2.Rows.Add(defaultFreq, "", RegReader.attenDefault, (i + 1));
         defaultFreq += 0.100m;
       }
 
@@ -311,7 +311,7 @@ internal class ListPanel : TableLayoutPanel
 
       grid.CellValueChanged -= grid_CellValueChanged;
 
-      for (int row = 0; row < 32; row++)
+      for (int row = 0; row < DataRows32.RowCount; row++)
       {
         DataGridViewRow row2 = (DataGridViewRow)grid.Rows[row];
         row2.Cells[0].Value = Program.regReader.listFreq[source, row];
@@ -363,7 +363,7 @@ internal class ListPanel : TableLayoutPanel
         listData.dataRows32Array[source] = new DataRows32();
       DataRows32 list = listData.dataRows32Array[source];
 
-      for (int row = 0; row < 32; row++)
+      for (int row = 0; row < DataRows32.RowCount; row++)
       {
         row2 = (DataGridViewRow)grid.Rows[row];
         freq = (decimal)row2.Cells["Freq"].Value;
@@ -387,7 +387,7 @@ internal class ListPanel : TableLayoutPanel
       var grid = listGrid[source];
       DataRows32 rowArray = listData.dataRows32Array[source];
 
-      for (int row = 0; row < 32; row++)
+      for (int row = 0; row < DataRows32.RowCount; row++)
       {
         DataRow row3 = rowArray.Rows[row];
         row2 = grid.Rows[row];
@@ -417,14 +417,14 @@ internal class ListPanel : TableLayoutPanel
     {
       listGrid = (DataGridView)this.listGrid[i];
 
-      for (int j = 0; j < 32; j++)
+      for (int j = 0; j < DataRows32.RowCount; j++)
       {
         row = (DataGridViewRow)listGrid.Rows [j];
         decimal b1 = (decimal)row.Cells[0].Value;
         decimal b2 = (decimal)row.Cells[1].Value;
         decimal b3 = (decimal)row.Cells[2].Value;
         if (((decimal)row.Cells[0].Value != (decimal)row.Cells[1].Value)
-          || (decimal)row.Cells[2].Value != 15.0m)
+          || (decimal)row.Cells[2].Value != RegReader.attenDefault)
         {
           if (debug)
             Console.WriteLine("Req Freq = {0}, Actual = {1}", (decimal)row.Cells[0].Value,

@@ -64,13 +64,13 @@ class RefPanel : TableLayoutPanel {
         refFreqBox.Tag = -1;
         refFreqBox.Increment = 1.0000m;
         if (Program.model == "5009b") {
-            refFreqBox.Minimum = 5.0000m;
-            refFreqBox.Maximum = 100.0000m;
-            refFreqBox.Value = 10.000000m;
+            refFreqBox.Minimum = RegReader.RefFreq5009b.refFreqMin;
+            refFreqBox.Maximum = RegReader.RefFreq5009b.refFreqMax;
+            refFreqBox.Value = RegReader.RefFreq5009b.Default;
         } else {
-            refFreqBox.Minimum = 5.0000m;
-            refFreqBox.Maximum = 100.0000m;
-            refFreqBox.Value = 20.0000m;
+            refFreqBox.Minimum = RegReader.RefFreq5009.refFreqMin;
+            refFreqBox.Maximum = RegReader.RefFreq5009.refFreqMax;
+            refFreqBox.Value = RegReader.RefFreq5009.Default;
         }
         // Handler is attached after Minimum, Maximum and Value are set, so building the panel
         // sends no REFERENCE command.
@@ -162,13 +162,13 @@ class RefPanel : TableLayoutPanel {
                 if (Program.model == "5009b") PFD_Box.Increment = new decimal(10);
                 else PFD_Box.Increment = 1.0000m;
                 if (Program.model == "5009b") {
-                    PFD_Box.Minimum = new decimal(60);
-                    PFD_Box.Maximum = new decimal(70);
-                    PFD_Box.Value = new decimal(60);
+                    PFD_Box.Minimum = RegReader.PFD5009b.Min;
+                    PFD_Box.Maximum = RegReader.PFD5009b.Max;
+                    PFD_Box.Value = RegReader.PFD5009b.Default;
                 } else {
-                    PFD_Box.Minimum = 1.0000m;
-                    PFD_Box.Maximum = 140.0000m;
-                    PFD_Box.Value = 40.0000m;
+                    PFD_Box.Minimum = RegReader.PFD5009.Min;
+                    PFD_Box.Maximum = RegReader.PFD5009.Max;
+                    PFD_Box.Value = RegReader.PFD5009.Default;
                 }
                 PFD_Box.ValueChanged += NumberBox_ValueChanged;
                 this.PFD_Box[j] = PFD_Box;

@@ -117,10 +117,10 @@ public class RegReader
 	{
 		firstUpdate = true;
 		freqText[0] = freqText[1] = "Not Read";
-		refTrim10 = Convert.ToString(0);
+		refTrim10 = Convert.ToString(refTrim10Default);
 		refDoubler[1] = refDoubler[0] = 1;		//1x
 		refDivider[1] = refDivider[0] = 0;		
-		rfPowerLevel[1] = rfPowerLevel[0] = Convert.ToInt32(3M);
+		rfPowerLevel[1] = rfPowerLevel[0] = Convert.ToInt32(rfPowerLevelMax);
 		RFenabled[1] = RFenabled[0] = 1;
 		Mux[1] = Mux[0] = MuxDefault;
 		powerOn[1] = powerOn[0] = 1;

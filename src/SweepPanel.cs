@@ -91,7 +91,7 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
             box.Tag = i + 1;
             box.Increment = 1;
             box.Minimum = RegReader.sweepStartMin;
-            box.Maximum = 6000;
+            box.Maximum = RegReader.sweepStopMax;
             box.Value = RegReader.sweepStartDefault[i];
             box.ValueChanged += new EventHandler(this.NumberBox_ValueChanged);
             sweepStartBox[i] = box;
@@ -121,7 +121,7 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
             box.Tag = i + 1;
             box.Increment = 1;
             box.Minimum = RegReader.sweepStartMin;
-            box.Maximum = 6000;
+            box.Maximum = RegReader.sweepStopMax;
             box.Value = RegReader.sweepStopDefault[i];
             box.ValueChanged += new EventHandler(this.NumberBox_ValueChanged);
             sweepStopBox[i] = box;
@@ -150,8 +150,8 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
             box.Increment = 1;
             // Smallest step is 0.00001 MHz; the step command is the only one sent with an explicit
             // MHz unit.
-            box.Minimum = (decimal).00001;
-            box.Maximum = 4294;
+            box.Minimum = RegReader.sweepStepMin;
+            box.Maximum = RegReader.sweepStepMax;
             box.Value = RegReader.sweepStepDefault[i];
             box.ValueChanged += new EventHandler(this.NumberBox_ValueChanged);
             sweepStepBox[i] = box;
@@ -177,9 +177,9 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
             box.Name = "RATE";
             box.Tag = i + 1;
             box.Increment = 1;
-            box.Minimum = (decimal).1;
-            box.Maximum = 1000000;
-            box.Value = (decimal)1.0;
+            box.Minimum = RegReader.sweepRateMin;
+            box.Maximum = RegReader.sweepRateMax;
+            box.Value = RegReader.sweepRateDefault;
             box.DecimalPlaces = 1;
             box.ValueChanged += new EventHandler(this.NumberBox_ValueChanged);
             sweepRateBox[i] = box;
@@ -205,11 +205,11 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
             box.Name = "RTIME";
             box.Tag = i + 1;
             box.Increment = 1;
-            box.Minimum = 0;
-            box.Maximum = 10000;
-            box.Value = 0;
+            box.Minimum = RegReader.sweepRetraceMin;
+            box.Maximum = RegReader.sweepRetraceMax;
+            box.Value = RegReader.sweepRetraceDefault;
             box.DecimalPlaces = 0;
-            box.Requested = 0;
+            box.Requested = RegReader.sweepRetraceDefault;
             box.ValueChanged += new EventHandler(this.NumberBox_ValueChanged);
             sweepRetraceBox[i] = box;
 
@@ -501,7 +501,7 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
 
                 // Index 1 is the mode that shows the Trigger button; the sweep is set halted so
                 // switching back shows it stopped.
-                if (val == 1)
+                if (val == RegReader.triggerModeManual)
                 {
                     triggerBtn[index].Visible = true;
                     startSweepBtn[index].Value = 0;
@@ -534,8 +534,8 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
             nameLabel[i].Text = regReader.sourceName[i];
             // Start is kept at zero or above and stop at 99999 or below before assignment, though
             // the boxes' own limits are narrower.
-            sweepStartBox[i].Value = Math.Max(sweepStartBox[i].Requested, 0.0000m);
-            sweepStopBox[i].Value = Math.Min(sweepStopBox[i].Requested, 99999.0000m);
+            sweepStartBox[i].Value = Math.Max(sweepStartBox[i].Requested, RegReader.MinFreq);
+            sweepStopBox[i].Value = Math.Min(sweepStopBox[i].Requested, RegReader.MaxFreq);
             sweepStepBox[i].Value = sweepStepBox[i].Requested;
             sweepRateBox[i].Value = sweepRateBox[i].Requested;
             sweepRetraceBox[i].Value = sweepRetraceBox[i].Requested;
@@ -545,7 +545,7 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
             triggerModeBox[i].SelectedIndex = triggerModeBox[i].Requested;
             // Sets both buttons directly because Control_VisibleChanged does nothing while events
             // are suppressed.
-            if (triggerModeBox[i].SelectedIndex == 1)
+            if (triggerModeBox[i].SelectedIndex == RegReader.triggerModeManual)
             {
                 triggerBtn[i].Visible = true;
                 startSweepBtn[i].Visible = false;

@@ -48,12 +48,12 @@ namespace V5009CM
                 nb.Tag = (i + 1);
                 nb.DecimalPlaces = 1;
                 // The attenuator covers 0 to 31.5 dB in 0.5 dB steps.
-                nb.Increment = (decimal).5;
-                nb.Minimum = (decimal)0.0;
-                nb.Maximum = (decimal)31.5;
+                nb.Increment = RegReader.attenStep;
+                nb.Minimum = RegReader.attenMin;
+                nb.Maximum = RegReader.attenMax;
                 // The value is set before the ValueChanged handler is attached, so this initial
                 // value sends no command.
-                nb.Value = (decimal)15.0;
+                nb.Value = RegReader.attenDefault;
                 nb.ValueChanged += new EventHandler(NumberBox_ValueChanged);
                 attenuatorBox[i] = nb;
                 attenuatorActual[i] = new MyLabel("dB     ", this);
