@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using FTD2XX_NET;
-using FTDI = FTD2XX_NET.FTDI;
 using System.Windows.Forms;
 
 // Handles all access to the DLL port by this application.
@@ -387,13 +386,11 @@ internal class DLLport : FTDI
   private string constructDiskFileName(string str)
   {
     string[] words = str.Split(null as char[], StringSplitOptions.RemoveEmptyEntries);
-    string returnName;
 
     switch (words[0])
     {
       case "Source":
-        returnName = string.Format("{0}{1}.txt", words[3], words[1]);
-        return returnName;
+        return string.Format("{0}{1}.txt", words[3], words[1]);
     }
 
     return str + ".txt";

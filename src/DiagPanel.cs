@@ -88,7 +88,7 @@ class DiagPanel : TableLayoutPanel {
             y.Minimum = RegReader.rfPowerLevelMin;
             y.Maximum = RegReader.rfPowerLevelMax;
             y.DecimalPlaces = 0;
-            y.Tag = (object)(i + 1);
+            y.Tag = i + 1;
             y.Name = "PLEVEL";
             y.Value = RegReader.rfPowerLevelMax;
             y.ValueChanged += NumberBox_ValueChanged;
@@ -113,7 +113,7 @@ class DiagPanel : TableLayoutPanel {
             NumberBox y = new NumberBox();
             Controls.Add(y);
             y.Name = "CP";        // Used in NumberBox_ValueChanged
-            y.Tag = (object)(i + 1);
+            y.Tag = i + 1;
             y.DecimalPlaces = 0;
             y.Minimum = RegReader.chargePumpMin;
             y.Maximum = RegReader.chargePumpMax;
@@ -141,7 +141,7 @@ class DiagPanel : TableLayoutPanel {
             MyComboBox ctrl = new MyComboBox();
             Controls.Add(ctrl);
             ctrl.Name = "MUXOUT";
-            ctrl.Tag = (object)(i + 1);
+            ctrl.Tag = i + 1;
             foreach (string s in RegReader.MUX_Options) ctrl.Items.Add(s);
             ctrl.SelectedIndex = RegReader.MuxDefault;
             ctrl.WriteRegisters = false;  // Don't write to FPGA
@@ -170,7 +170,7 @@ class DiagPanel : TableLayoutPanel {
             MyComboBox ctrl = new MyComboBox();
             Controls.Add(ctrl);
             ctrl.Name = "LockDetectFunction";
-            ctrl.Tag = (object)(i + 1);
+            ctrl.Tag = i + 1;
             ctrl.Items.Add("Integer");  // 0
             ctrl.Items.Add("Fraction"); // 1
             // Channel 1 starts at "Integer" and channel 2 at "Fraction" until initializeRegisters
@@ -200,7 +200,7 @@ class DiagPanel : TableLayoutPanel {
             MyComboBox ctrl = new MyComboBox();
             Controls.Add(ctrl);
             ctrl.Name = "LockDetectPrecision";
-            ctrl.Tag = (object)(i + 1);
+            ctrl.Tag = i + 1;
 
             ctrl.Items.Add("0");
             ctrl.Items.Add("1");
@@ -229,7 +229,7 @@ class DiagPanel : TableLayoutPanel {
             MyComboBox ctrl = new MyComboBox();
             Controls.Add(ctrl);
             ctrl.Name = "CDM";
-            ctrl.Tag = (object)(i + 1);
+            ctrl.Tag = i + 1;
             ctrl.Items.Add("00");   // 0
             ctrl.Items.Add("01");   // 1
             ctrl.Items.Add("10");   // 2
@@ -260,7 +260,7 @@ class DiagPanel : TableLayoutPanel {
             Controls.Add(y);
             y.Name = "CDIV";
             y.DecimalPlaces = 0;
-            y.Tag = (object)(i + 1);
+            y.Tag = i + 1;
             y.Minimum = 0;
             // Twelve-bit range, 0 to 4095.
             y.Maximum = 4095;
@@ -318,7 +318,7 @@ class DiagPanel : TableLayoutPanel {
         Controls.Add(refTrim10Box);
         refTrim10Box.Name = "REFT10";
         refTrim10Box.DecimalPlaces = 0;
-        refTrim10Box.Tag = (object)(-1);  // Indicates not a DPLL
+        refTrim10Box.Tag = -1;  // Indicates not a DPLL
         refTrim10Box.Increment = 1;
         // Ten-bit signed range, -512 to 511.
         refTrim10Box.Minimum = RegReader.refTrim10Min;
@@ -347,7 +347,6 @@ class DiagPanel : TableLayoutPanel {
         // the cast must be to int.
         int source = (int)numBox.Tag;
         decimal value = numBox.Value;
-        int index = source - 1;
 
         // Channel settings are sent as "Source <n> ; <Name> <value>", e.g. channel 2 with CP at 7
         // gives "Source 2 ; CP 7". The box Name must therefore equal the register keyword.
@@ -457,7 +456,6 @@ class DiagPanel : TableLayoutPanel {
         ToggleButton tB = (ToggleButton)sender;
 
         int source = (int)tB.Tag;
-        int index = source - 1;
         string message = "";
 
         // Checked false gives 0 and true gives 1, selecting the text and color for that state.

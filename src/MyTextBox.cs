@@ -12,8 +12,6 @@ public struct DataRow
 /// </summary>
 class MyTextBox : TextBox
 {
-    private static RegReader regReader = Program.regReader;
-
     public object Requested;
     public bool WriteRegisters;
     public bool changed;

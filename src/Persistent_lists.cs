@@ -62,8 +62,8 @@ internal class ListPanel : TableLayoutPanel
     AutoSize = true;
     AutoSizeMode = AutoSizeMode.GrowAndShrink;
     BorderStyle = BorderStyle.FixedSingle;
-    Padding = new System.Windows.Forms.Padding(Font.Height);
-    Margin = new System.Windows.Forms.Padding(Font.Height);
+    Padding = new Padding(Font.Height);
+    Margin = new Padding(Font.Height);
 
     BackColor = Color.Ivory;
 
@@ -205,7 +205,7 @@ internal class ListPanel : TableLayoutPanel
     if (!valueChanged)
       return;
 
-    int hr = SaveListValues("ListData.VL0");
+    SaveListValues("ListData.VL0");
     valueChanged = false;
   }
 
@@ -285,7 +285,6 @@ internal class ListPanel : TableLayoutPanel
     selectedSource = (int)listGrid.Tag;
     int sourceIndex = selectedSource - 1;
     selectedRow = args.RowIndex;
-    int column = args.ColumnIndex;
 
     DataGridViewRow row;
     row = listGrid.Rows[selectedRow];
@@ -295,8 +294,8 @@ internal class ListPanel : TableLayoutPanel
     cell = row.Cells["Atten"];
     selectedAttenuation = (decimal)cell.Value;
 
-    Program.mainForm.CW_panel.freqBox[selectedSource-1].Value = selectedFrequency;
-    Program.mainForm.powerPanel.attenuatorBox[selectedSource-1].Value = selectedAttenuation;
+    Program.mainForm.CW_panel.freqBox[sourceIndex].Value = selectedFrequency;
+    Program.mainForm.powerPanel.attenuatorBox[sourceIndex].Value = selectedAttenuation;
   }
 
   /// <summary>
@@ -313,7 +312,7 @@ internal class ListPanel : TableLayoutPanel
 
       for (int row = 0; row < DataRows32.RowCount; row++)
       {
-        DataGridViewRow row2 = (DataGridViewRow)grid.Rows[row];
+        DataGridViewRow row2 = grid.Rows[row];
         row2.Cells[0].Value = Program.regReader.listFreq[source, row];
         row2.Cells[1].Value = Program.regReader.listFreqActual[source, row];
         row2.Cells[2].Value = Program.regReader.listAtten[source, row];
@@ -365,7 +364,7 @@ internal class ListPanel : TableLayoutPanel
 
       for (int row = 0; row < DataRows32.RowCount; row++)
       {
-        row2 = (DataGridViewRow)grid.Rows[row];
+        row2 = grid.Rows[row];
         freq = (decimal)row2.Cells["Freq"].Value;
         attenuation = (decimal)row2.Cells["Atten"].Value;
 
@@ -415,14 +414,11 @@ internal class ListPanel : TableLayoutPanel
 
     for (int i = 0; i < 2; i++)
     {
-      listGrid = (DataGridView)this.listGrid[i];
+      listGrid = this.listGrid[i];
 
       for (int j = 0; j < DataRows32.RowCount; j++)
       {
-        row = (DataGridViewRow)listGrid.Rows [j];
-        decimal b1 = (decimal)row.Cells[0].Value;
-        decimal b2 = (decimal)row.Cells[1].Value;
-        decimal b3 = (decimal)row.Cells[2].Value;
+        row = listGrid.Rows[j];
         if (((decimal)row.Cells[0].Value != (decimal)row.Cells[1].Value)
           || (decimal)row.Cells[2].Value != RegReader.attenDefault)
         {

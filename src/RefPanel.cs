@@ -185,12 +185,11 @@ class RefPanel : TableLayoutPanel {
     private void Button_Click(object sender, EventArgs e) {
         var btn = (Button)sender;
         var tag = (int)btn.Tag;
-        var index = tag - 1;
         string command = "";
 
         switch (btn.Name) {
             case "RefCheck":
-                command = String.Format("RefCheck");
+                command = "RefCheck";
                 break;
             default:
                 Program.reportError(String.Format("Ref Panel: {0}: Unknown Button", btn.Name));
@@ -206,7 +205,6 @@ class RefPanel : TableLayoutPanel {
         var box = (NumberBox)sender;
         var tag = (int)box.Tag;
         var value = box.Value;
-        var index = tag - 1;
         string command = "";
 
         switch (box.Name) {
@@ -231,7 +229,6 @@ class RefPanel : TableLayoutPanel {
     private void ComboBox_SelectionChangeCommitted(object sender, EventArgs e) {
         var comboBox = (ComboBox)sender;
         var tag = (int)comboBox.Tag;
-        var index = tag - 1;
         var value = comboBox.SelectedIndex;
         string command = "";
 
@@ -258,7 +255,6 @@ class RefPanel : TableLayoutPanel {
     private void ToggleButton_CheckedChanged(object sender, EventArgs e) {
         var btn = (ToggleButton)sender;
         var tag = (int)btn.Tag;
-        var index = tag - 1;
         string command = "";
         // Checked maps to 0 or 1, which indexes both the text and colour tables and is the value
         // sent.

@@ -53,7 +53,6 @@ class SerialNoDialog : Form
         OKButton.DialogResult = DialogResult.OK;
         OKButton.AutoSize = true;
         this.AcceptButton = OKButton;
-        int leftStop = OKButton.Width;
 
         Button CancelButton = new Button();
         buttonPanel.Controls.Add(CancelButton);

@@ -387,7 +387,6 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
 
         ToggleButton button = (ToggleButton)sender;
         int tag = (int)button.Tag;
-        int index = tag - 1;
         string command = "", toggle = "";
 
         // Text and colour are updated even when events are suppressed, so the button always shows
@@ -420,7 +419,6 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
 
         Button control = (Button)sender;
         int tag = (int)control.Tag;
-        int index = tag - 1;
         string command = "";
 
         switch (control.Name)
@@ -447,7 +445,6 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
         NumberBox control = (NumberBox)sender;
         int tag = (int)control.Tag;
         decimal nval = control.Value;
-        int index = tag - 1;
 
         // Command form is "Source <n> ; <NAME> <value>", using the box Name as the keyword.
         string command = "Source " + tag + " ; " + control.Name + " " + nval.ToString(CultureInfo.InvariantCulture);

@@ -71,7 +71,6 @@ namespace V5009CM
         {
             ComboBox cb = (ComboBox)sender;
             int src = (int)cb.Tag; // ' index + 1 '
-            int src0 = src - 1;
             int selection = cb.SelectedIndex;
             String cmdString = "";
 

@@ -32,8 +32,6 @@ namespace V5009CM
             this.WriteRegisters = true;
         }
 
-        static RegReader regReader = Program.regReader;
-
         // Necessary to intersect the Enter Key to move to the next window
 
         protected override void OnKeyDown(KeyEventArgs e)

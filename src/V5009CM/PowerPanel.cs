@@ -127,7 +127,6 @@ namespace V5009CM
             NumberBox nb = (NumberBox)sender;
             int src = (int)nb.Tag;  // index = i + 1;
             decimal value = nb.Value;
-            int src0 = src - 1;
 
             String cmdString = "";
             switch (nb.Name)
@@ -158,7 +157,6 @@ namespace V5009CM
         {
             ToggleButton tb = (ToggleButton)sender;
             int src = (int)tb.Tag;
-            int src0 = src - 1;
             String cmdString = "";
             int value;
 
