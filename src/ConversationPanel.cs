@@ -47,7 +47,7 @@ class ConversationPanel : FlowLayoutPanel {
 		if (inputBox.Text == "") return;
 		// The previous value is restored afterwards rather than cleared, so an outer suppression
 		// stays in force.
-		bool oldSupressTimer = Program.suppressTimer;
+		bool oldSuppressTimer = Program.suppressTimer;
 		Program.suppressTimer = true;
 
 		Program.sp.WritePort(inputBox.Text);
@@ -61,6 +61,6 @@ class ConversationPanel : FlowLayoutPanel {
 		inputBox.Text = "";
 		inputBox.Focus();
 		
-		Program.suppressTimer = oldSupressTimer;
+		Program.suppressTimer = oldSuppressTimer;
 	}
 }

@@ -201,7 +201,7 @@ internal class DLLport : FTDI
   /// </summary>
   private bool tryOpen(uint baudRate)
   {
-    string S;
+    string reply;
 
     if (SetBaudRate(baudRate) != FT_STATUS.FT_OK)
     {
@@ -209,10 +209,10 @@ internal class DLLport : FTDI
     }
 
     WriteLine("");
-    S = commInput();
+    reply = commInput();
 
     // received message should end with a prompt
-    if (S == null || S.Length < 2 || !S.EndsWith("->"))
+    if (reply == null || reply.Length < 2 || !reply.EndsWith("->"))
     {
       Console.WriteLine("No prompt received at " + baudRate + " baud");
       return false;
@@ -336,7 +336,7 @@ internal class DLLport : FTDI
     }
 
     // convert mesage for caller
-    string S = stringBuilder.ToString();
+    string reply = stringBuilder.ToString();
 
     // empty the StringBuilder buffer
     stringBuilder.Length = 0;
@@ -344,9 +344,9 @@ internal class DLLport : FTDI
     // write to log file also
     if (Program.logFile != null)
       if (Program.logFile.IsOpen)
-        Program.logFile.WriteLine(S);
+        Program.logFile.WriteLine(reply);
 
-    return S;
+    return reply;
   }
 
   public void WriteLine(string text)

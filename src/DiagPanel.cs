@@ -82,17 +82,17 @@ class DiagPanel : TableLayoutPanel {
         lbl.Anchor = AnchorStyles.Right;
 
         for (i = 0; i < 2; i++) {
-            NumberBox y = new NumberBox();
-            Controls.Add(y);
-            y.Increment = 1;
-            y.Minimum = RegReader.rfPowerLevelMin;
-            y.Maximum = RegReader.rfPowerLevelMax;
-            y.DecimalPlaces = 0;
-            y.Tag = i + 1;
-            y.Name = "PLEVEL";
-            y.Value = RegReader.rfPowerLevelMax;
-            y.ValueChanged += NumberBox_ValueChanged;
-            rfLevelBox[i] = y;
+            NumberBox box = new NumberBox();
+            Controls.Add(box);
+            box.Increment = 1;
+            box.Minimum = RegReader.rfPowerLevelMin;
+            box.Maximum = RegReader.rfPowerLevelMax;
+            box.DecimalPlaces = 0;
+            box.Tag = i + 1;
+            box.Name = "PLEVEL";
+            box.Value = RegReader.rfPowerLevelMax;
+            box.ValueChanged += NumberBox_ValueChanged;
+            rfLevelBox[i] = box;
 
             rfLevelActual[i] = new MyLabel("n/a", this);
 
@@ -110,17 +110,17 @@ class DiagPanel : TableLayoutPanel {
         lbl.Anchor = AnchorStyles.Right;
 
         for (i = 0; i < 2; i++) {
-            NumberBox y = new NumberBox();
-            Controls.Add(y);
-            y.Name = "CP";        // Used in NumberBox_ValueChanged
-            y.Tag = i + 1;
-            y.DecimalPlaces = 0;
-            y.Minimum = RegReader.chargePumpMin;
-            y.Maximum = RegReader.chargePumpMax;
-            y.Increment = RegReader.chargePumpIncr;
-            y.Value = RegReader.chargePumpDefault;
-            y.ValueChanged += NumberBox_ValueChanged;
-            chargePumpCurrentBox[i] = y;
+            NumberBox box = new NumberBox();
+            Controls.Add(box);
+            box.Name = "CP";        // Used in NumberBox_ValueChanged
+            box.Tag = i + 1;
+            box.DecimalPlaces = 0;
+            box.Minimum = RegReader.chargePumpMin;
+            box.Maximum = RegReader.chargePumpMax;
+            box.Increment = RegReader.chargePumpIncr;
+            box.Value = RegReader.chargePumpDefault;
+            box.ValueChanged += NumberBox_ValueChanged;
+            chargePumpCurrentBox[i] = box;
 
             chargePumpCurrentActual[i] = new MyLabel("n/a", this);
 
@@ -256,19 +256,19 @@ class DiagPanel : TableLayoutPanel {
         lbl.Anchor = AnchorStyles.Right;
 
         for (i = 0; i < 2; i++) {
-            NumberBox y = new NumberBox();
-            Controls.Add(y);
-            y.Name = "CDIV";
-            y.DecimalPlaces = 0;
-            y.Tag = i + 1;
-            y.Minimum = 0;
+            NumberBox box = new NumberBox();
+            Controls.Add(box);
+            box.Name = "CDIV";
+            box.DecimalPlaces = 0;
+            box.Tag = i + 1;
+            box.Minimum = 0;
             // Twelve-bit range, 0 to 4095.
-            y.Maximum = 4095;
-            y.Increment = 1;
-            y.Value = RegReader.clockDividerDefault;
-            y.WriteRegisters = false;
-            y.ValueChanged += NumberBox_ValueChanged;
-            clockDividerBox[i] = y;
+            box.Maximum = 4095;
+            box.Increment = 1;
+            box.Value = RegReader.clockDividerDefault;
+            box.WriteRegisters = false;
+            box.ValueChanged += NumberBox_ValueChanged;
+            clockDividerBox[i] = box;
 
             clockDividerActual[i] = new MyLabel("n/a", this);
 
@@ -290,11 +290,11 @@ class DiagPanel : TableLayoutPanel {
             // with the other rows.
             lbl = new MyLabel("", this);  // blank space
 
-            Label c = new Label();
-            Controls.Add(c);
-            c.Text = "n/a";
-            c.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            feedBackActual[i] = c;
+            Label actual = new Label();
+            Controls.Add(actual);
+            actual.Text = "n/a";
+            actual.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            feedBackActual[i] = actual;
 
             if (i == 0) {
                 lbl = new Label();
@@ -350,7 +350,7 @@ class DiagPanel : TableLayoutPanel {
 
         // Channel settings are sent as "Source <n> ; <Name> <value>", e.g. channel 2 with CP at 7
         // gives "Source 2 ; CP 7". The box Name must therefore equal the register keyword.
-        string regiValue = string.Format("Source {0} ; {1} {2}", source, numBox.Name, value);
+        string registerCommand = string.Format("Source {0} ; {1} {2}", source, numBox.Name, value);
 
         string message;
 
@@ -358,7 +358,7 @@ class DiagPanel : TableLayoutPanel {
             case "PLEVEL":
             case "CP":
             case "CDIV":
-                message = regiValue;
+                message = registerCommand;
                 break;
 
             // No box is created with this name in this panel.
@@ -459,10 +459,10 @@ class DiagPanel : TableLayoutPanel {
         string message = "";
 
         // Checked false gives 0 and true gives 1, selecting the text and color for that state.
-        int z = Convert.ToInt32(tB.Checked);
+        int value = Convert.ToInt32(tB.Checked);
 
-        tB.Text = tB.texts[z];
-        tB.BackColor = tB.colors[z];
+        tB.Text = tB.texts[value];
+        tB.BackColor = tB.colors[value];
 
         switch (tB.Name) {
             case "ChargePumpEnable":

@@ -31,7 +31,7 @@ class MyMenuStrip : System.Windows.Forms.MenuStrip
     {
         ToolStripMenuItem topItem;
         ToolStripMenuItem subItem;
-        ToolStripMenuItem bandItem;
+        ToolStripMenuItem unitItem;
 
         // File menu
 
@@ -101,13 +101,13 @@ class MyMenuStrip : System.Windows.Forms.MenuStrip
         for (int i = 0; i < Program.sp.devCount; i++)
         {
             String text = Program.sp.serialNumArray[i];
-            bandItem = new ToolStripMenuItem(text);
-            subItem.DropDownItems.Add(bandItem);
+            unitItem = new ToolStripMenuItem(text);
+            subItem.DropDownItems.Add(unitItem);
             // Every unit entry shares the name "Select"; the serial number in Tag is what tells
             // them apart.
-            bandItem.Name = "Select";
-            bandItem.Tag = Program.sp.serialNumArray[i];
-            bandItem.Click += new EventHandler(synthMenuOnClick);
+            unitItem.Name = "Select";
+            unitItem.Tag = Program.sp.serialNumArray[i];
+            unitItem.Click += new EventHandler(synthMenuOnClick);
         }
 
         // View menu

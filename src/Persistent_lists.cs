@@ -96,44 +96,44 @@ internal class ListPanel : TableLayoutPanel
       sr.Close();
     }
 
-    Label nameLabel2 = null;
+    Label label = null;
     // With ColumnCount 2, the order of Controls.Add places both labels in the first row and both
     // grids in the second.
     for (int i = 0; i < 2; i++)
     {
-      nameLabel2 = new Label();
-      Controls.Add(nameLabel2);
-      nameLabel2.Text = "Source " + (i+1).ToString();
-      nameLabel2.AutoSize = true;
-      nameLabel2.Width = 320;
-      nameLabel2.Anchor = AnchorStyles.Left | AnchorStyles.Right;
-      nameLabel2.TextAlign = ContentAlignment.MiddleCenter;
-      nameLabel2.BackColor = MainForm.labelColor;
-      nameLabel2.ForeColor = Color.White;
+      label = new Label();
+      Controls.Add(label);
+      label.Text = "Source " + (i+1).ToString();
+      label.AutoSize = true;
+      label.Width = 320;
+      label.Anchor = AnchorStyles.Left | AnchorStyles.Right;
+      label.TextAlign = ContentAlignment.MiddleCenter;
+      label.BackColor = MainForm.labelColor;
+      label.ForeColor = Color.White;
 
-      nameLabel[i] = nameLabel2;
+      nameLabel[i] = label;
     }
 
     for (int j = 0; j < 2; j++)
     {
-      DataGridView listGrid2 = new DataGridView();
-      Controls.Add(listGrid2);
+      DataGridView grid = new DataGridView();
+      Controls.Add(grid);
 
-      listGrid2.Height = 500;
+      grid.Height = 500;
 
       // Tag holds the 1-based source number. Handlers read it back as the source, and subtract one
       // to index arrays.
-      listGrid2.Tag = j + 1;
+      grid.Tag = j + 1;
       // This name is passed on to Program.sendCommand.
-      listGrid2.Name = "List";
+      grid.Name = "List";
 
-      listGrid2.RowsDefaultCellStyle.BackColor = Color.Ivory;
-      listGrid2.AlternatingRowsDefaultCellStyle.BackColor = Color.AntiqueWhite;
+      grid.RowsDefaultCellStyle.BackColor = Color.Ivory;
+      grid.AlternatingRowsDefaultCellStyle.BackColor = Color.AntiqueWhite;
 
-      listGrid2.RowHeadersWidthSizeMode = DataGridViewRowHeadersWidthSizeMode.AutoSizeToDisplayedHeaders;
-      listGrid2.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-      listGrid2.AllowUserToAddRows = false;
-      listGrid2.AllowUserToDeleteRows = false;
+      grid.RowHeadersWidthSizeMode = DataGridViewRowHeadersWidthSizeMode.AutoSizeToDisplayedHeaders;
+      grid.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+      grid.AllowUserToAddRows = false;
+      grid.AllowUserToDeleteRows = false;
 
       DataGridViewTextBoxColumn column0 = new DataGridViewTextBoxColumn();
       string headerStr;
@@ -143,10 +143,10 @@ internal class ListPanel : TableLayoutPanel
       // With no null text, a cleared cell is an invalid entry for grid_DataError, not a null value.
       column0.DefaultCellStyle.NullValue = null;
       column0.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
-      listGrid2.Columns.Add(column0);
+      grid.Columns.Add(column0);
 
       DataGridViewTextBoxColumn column1 = new DataGridViewTextBoxColumn();
-      listGrid2.Columns.Add(column1);
+      grid.Columns.Add(column1);
       column1.HeaderText = headerStr = "Actual";
       column1.Name = headerStr;
       column1.ValueType = typeof(decimal);
@@ -156,7 +156,7 @@ internal class ListPanel : TableLayoutPanel
       DataGridViewTextBoxColumn column2 = new DataGridViewTextBoxColumn();
       column2.HeaderText = headerStr = "Atten";
       column2.Name = headerStr;
-      listGrid2.Columns.Add(column2);
+      grid.Columns.Add(column2);
       column2.ValueType = typeof(decimal);
       column2.DefaultCellStyle.NullValue = null;
       column2.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
@@ -164,7 +164,7 @@ internal class ListPanel : TableLayoutPanel
       DataGridViewButtonColumn column3 = new DataGridViewButtonColumn();
       column3.HeaderText = headerStr = "Select";
       column3.Name = headerStr;
-      listGrid2.Columns.Add(column3);
+      grid.Columns.Add(column3);
       column3.DefaultCellStyle.ForeColor = Color.Aquamarine;
       column3.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
 
@@ -173,19 +173,19 @@ internal class ListPanel : TableLayoutPanel
       decimal defaultFreq = 2400.0000m;
       for (int i = 0; i < DataRows32.RowCount; i++)
       {
-        listGrid2.Rows.Add(defaultFreq, "", RegReader.attenDefault, (i + 1));
+        grid.Rows.Add(defaultFreq, "", RegReader.attenDefault, (i + 1));
         defaultFreq += 0.100m;
       }
 
-      listGrid2.Width = listGrid2.PreferredSize.Width;
+      grid.Width = grid.PreferredSize.Width;
 
       // Handlers are attached only after the default rows are added, so filling the grid sends no
       // commands.
-      listGrid2.DataError += new DataGridViewDataErrorEventHandler(grid_DataError);
-      listGrid2.CellClick += new DataGridViewCellEventHandler(grid_CellClick);
-      listGrid2.CellValueChanged += new DataGridViewCellEventHandler(grid_CellValueChanged);
+      grid.DataError += new DataGridViewDataErrorEventHandler(grid_DataError);
+      grid.CellClick += new DataGridViewCellEventHandler(grid_CellClick);
+      grid.CellValueChanged += new DataGridViewCellEventHandler(grid_CellValueChanged);
 
-      listGrid[j] = listGrid2;
+      listGrid[j] = grid;
     }
 
     // Handlers are already attached here, so each loaded value raises CellValueChanged and sends a
@@ -215,11 +215,11 @@ internal class ListPanel : TableLayoutPanel
     // at once.
     if (Program.suppressEvents)
       return;
-    bool temp = Program.suppressEvents;
+    bool suppress = Program.suppressEvents;
     Program.suppressEvents = true;
 
     DataGridView listGrid = (DataGridView)sender;
-    int sourceIndex = (int)listGrid.Tag;
+    int source = (int)listGrid.Tag;
 
     DataGridViewRow row;
     row = listGrid.Rows[args.RowIndex];
@@ -241,11 +241,11 @@ internal class ListPanel : TableLayoutPanel
     attenuation = (decimal)row.Cells[2].Value;
 
     // For example, row index 2 on source 1 gives "Source 1 ; List 3 2400.2000 15.0".
-    string command = string.Format(CultureInfo.InvariantCulture, "Source {0} ; List {1} {2} {3}", sourceIndex, args.RowIndex + 1, freq, attenuation);
-    Program.sendCommand(sourceIndex, command, listGrid.Name);
+    string command = string.Format(CultureInfo.InvariantCulture, "Source {0} ; List {1} {2} {3}", source, args.RowIndex + 1, freq, attenuation);
+    Program.sendCommand(source, command, listGrid.Name);
 
     // Restores the saved flag, which is always false here because of the early return above.
-    Program.suppressEvents = temp;
+    Program.suppressEvents = suppress;
   }
 
   private void grid_DataError(object sender, DataGridViewDataErrorEventArgs args)
@@ -312,10 +312,10 @@ internal class ListPanel : TableLayoutPanel
 
       for (int row = 0; row < DataRows32.RowCount; row++)
       {
-        DataGridViewRow row2 = grid.Rows[row];
-        row2.Cells[0].Value = Program.regReader.listFreq[source, row];
-        row2.Cells[1].Value = Program.regReader.listFreqActual[source, row];
-        row2.Cells[2].Value = Program.regReader.listAtten[source, row];
+        DataGridViewRow gridRow = grid.Rows[row];
+        gridRow.Cells[0].Value = Program.regReader.listFreq[source, row];
+        gridRow.Cells[1].Value = Program.regReader.listFreqActual[source, row];
+        gridRow.Cells[2].Value = Program.regReader.listAtten[source, row];
       }
 
       grid.CellValueChanged += grid_CellValueChanged;
@@ -352,7 +352,7 @@ internal class ListPanel : TableLayoutPanel
   /// </summary>
   public void packListData()
   {
-    DataGridViewRow row2;
+    DataGridViewRow gridRow;
     decimal freq, attenuation;
 
     for (int source = 0; source < 2; source++)
@@ -364,9 +364,9 @@ internal class ListPanel : TableLayoutPanel
 
       for (int row = 0; row < DataRows32.RowCount; row++)
       {
-        row2 = grid.Rows[row];
-        freq = (decimal)row2.Cells["Freq"].Value;
-        attenuation = (decimal)row2.Cells["Atten"].Value;
+        gridRow = grid.Rows[row];
+        freq = (decimal)gridRow.Cells["Freq"].Value;
+        attenuation = (decimal)gridRow.Cells["Atten"].Value;
 
         list.Rows[row].Freq = freq;
         list.Rows[row].Atten = attenuation;
@@ -379,7 +379,7 @@ internal class ListPanel : TableLayoutPanel
   /// </summary>
   public void unpackListData()
   {
-    DataGridViewRow row2;
+    DataGridViewRow gridRow;
 
     for (int source = 0; source < 2; source++)
     {
@@ -388,10 +388,10 @@ internal class ListPanel : TableLayoutPanel
 
       for (int row = 0; row < DataRows32.RowCount; row++)
       {
-        DataRow row3 = rowArray.Rows[row];
-        row2 = grid.Rows[row];
-        row2.Cells["Freq"].Value = row3.Freq;
-        row2.Cells["Atten"].Value = row3.Atten;
+        DataRow dataRow = rowArray.Rows[row];
+        gridRow = grid.Rows[row];
+        gridRow.Cells["Freq"].Value = dataRow.Freq;
+        gridRow.Cells["Atten"].Value = dataRow.Atten;
       }
     }
   }
@@ -401,10 +401,10 @@ internal class ListPanel : TableLayoutPanel
   {
     // Resends only rows whose requested frequency differs from the Actual column, or whose
     // attenuation is not 15.0. Returns how many commands were sent.
-    bool temp = Program.suppressEvents;
+    bool suppress = Program.suppressEvents;
     DataGridView listGrid;
     DataGridViewRow row;
-    int toggleTemp = 0;
+    int sentCount = 0;
     bool debug = false;
 
     string argument = "";
@@ -426,18 +426,18 @@ internal class ListPanel : TableLayoutPanel
             Console.WriteLine("Req Freq = {0}, Actual = {1}", (decimal)row.Cells[0].Value,
               (decimal)row.Cells[1].Value);
 
-          int source2 = i + 1;
-          int list = j + 1;
+          int source = i + 1;
+          int entry = j + 1;
           argument = string.Format(CultureInfo.InvariantCulture, "Source {0} ; List {1} {2} {3}",
-              source2, list, (decimal)row.Cells[0].Value, row.Cells["Atten"].Value);
-          Program.sendCommand(source2, argument, listGrid.Name);
-          toggleTemp++;
+              source, entry, (decimal)row.Cells[0].Value, row.Cells["Atten"].Value);
+          Program.sendCommand(source, argument, listGrid.Name);
+          sentCount++;
         }
       }
     }
 
-    Program.suppressEvents = temp;
+    Program.suppressEvents = suppress;
 
-    return toggleTemp;
+    return sentCount;
   }
 }

@@ -506,20 +506,20 @@ public class RegReader
 				Program.mainForm.sweepPanel.startSweepBtn[ix].Requested = 0;
 				break;
 			case "NAME":
-				string rs = null;
+				string name = null;
 				// Without a name token the channel is named by its 1-based number; otherwise the
 				// remaining tokens are rejoined with single spaces.
 				if (parts.Length < 2)
 				{
-					rs = string.Format("Source {0}", ix + 1);
+					name = string.Format("Source {0}", ix + 1);
 				}
 				else
 				{
-					rs = parts[1];
+					name = parts[1];
 					for (int px = 2; px < parts.Length; px++)
-						rs += " " + parts[px];
+						name += " " + parts[px];
 				}
-				Program.mainForm.CW_panel.nameBox[ix].Requested = sourceName[ix] = rs;
+				Program.mainForm.CW_panel.nameBox[ix].Requested = sourceName[ix] = name;
 				break;
 			case "MUXOUT":
 				// The text after the first twelve characters of the raw line is kept, so it
@@ -528,12 +528,12 @@ public class RegReader
 				break;
 			case "S1LI":
 			case "S2LI":
-				int ln = parseInteger(parts[1]);
-				decimal lf = parseMegaherz(parts[7], parts[8]);
+				int entry = parseInteger(parts[1]);
+				decimal actualFreq = parseMegaherz(parts[7], parts[8]);
 				// parseMegaherz returns -1 on bad input or unknown units, and such entries are not
 				// sent to the list panel.
-				if (lf != -1)
-					Program.mainForm.listPanel.updateList(ix + 1, ln, lf);
+				if (actualFreq != -1)
+					Program.mainForm.listPanel.updateList(ix + 1, entry, actualFreq);
 				break;
 			case "ALLREGS":
 				for (int p = 0; p < 6; p++)

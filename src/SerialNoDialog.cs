@@ -10,7 +10,7 @@ class SerialNoDialog : Form
 {
     protected FlowLayoutPanel groupPanel;
 
-    public SerialNoDialog(string[] serial_port)
+    public SerialNoDialog(string[] serialNumbers)
     {
         this.Text = "Select a Synthesizer";
         this.FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -28,12 +28,12 @@ class SerialNoDialog : Form
 
         RadioButton button = null;
         // Buttons are added in array order, so a control's index in groupPanel equals its index in
-        // serial_port.
-        for (int i = 0; i < serial_port.Length; i++)
+        // serialNumbers.
+        for (int i = 0; i < serialNumbers.Length; i++)
         {
             button = new RadioButton();
             groupPanel.Controls.Add(button);
-            button.Text = serial_port[i];
+            button.Text = serialNumbers[i];
             button.AutoSize = true;
         }
         // Needs at least one port: with an empty array Controls[0] throws, so callers must not

@@ -310,20 +310,20 @@ class SweepPanel : System.Windows.Forms.TableLayoutPanel
             button.Enabled = false;
             startSweepBtn[i] = button;
 
-            Button button1 = new Button();
-            this.Controls.Add(button1);
-            button1.Name = "Trigger";
-            button1.Tag = i + 1;
-            button1.Text = "Trigger " + (i + 1).ToString();
-            button1.Width = MainForm.colWidths9[1];
-            button1.Margin = new Padding(0);
-            button1.BackColor = Color.AliceBlue;
-            button1.Visible = false;
+            Button triggerButton = new Button();
+            this.Controls.Add(triggerButton);
+            triggerButton.Name = "Trigger";
+            triggerButton.Tag = i + 1;
+            triggerButton.Text = "Trigger " + (i + 1).ToString();
+            triggerButton.Width = MainForm.colWidths9[1];
+            triggerButton.Margin = new Padding(0);
+            triggerButton.BackColor = Color.AliceBlue;
+            triggerButton.Visible = false;
 
-            button1.Click += new EventHandler(this.Button_Click);
-            button1.EnabledChanged += new EventHandler(this.Button_EnabledChanged);
-            button1.VisibleChanged += new EventHandler(this.Control_VisibleChanged);
-            triggerBtn[i] = button1;
+            triggerButton.Click += new EventHandler(this.Button_Click);
+            triggerButton.EnabledChanged += new EventHandler(this.Button_EnabledChanged);
+            triggerButton.VisibleChanged += new EventHandler(this.Control_VisibleChanged);
+            triggerBtn[i] = triggerButton;
 
             sweepingActual[i] = new MyLabel("", this);
 

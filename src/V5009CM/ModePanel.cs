@@ -29,9 +29,9 @@ namespace V5009CM
             this.Padding = new Padding(0, height, 0, height);
 
             // Synth Mode
-            Label attenLabel = new MyLabel("Mode", this);
-            attenLabel.TextAlign = ContentAlignment.MiddleRight;
-            attenLabel.Anchor = AnchorStyles.Right;
+            Label label = new MyLabel("Mode", this);
+            label.TextAlign = ContentAlignment.MiddleRight;
+            label.Anchor = AnchorStyles.Right;
 
             for (int i = 0; i < 2; i++)
             {
@@ -58,9 +58,9 @@ namespace V5009CM
                 // after channel 1.
                 if (i == 0)
                 {
-                    attenLabel = new Label();
-                    Controls.Add(attenLabel);
-                    attenLabel.Width = 20;
+                    label = new Label();
+                    Controls.Add(label);
+                    label.Width = 20;
                 }
             }
 

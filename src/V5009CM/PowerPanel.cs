@@ -34,11 +34,11 @@ namespace V5009CM
 
             // Attenuator
 
-            Label attenLabel = null;
+            Label label = null;
 
-            attenLabel = new MyLabel("Attenuator", this);
-            attenLabel.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
-            attenLabel.Anchor = AnchorStyles.Right;
+            label = new MyLabel("Attenuator", this);
+            label.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            label.Anchor = AnchorStyles.Right;
 
             for (int i = 0; i < 2; i++)
             {
@@ -60,15 +60,15 @@ namespace V5009CM
 
                 if (i == 0)
                 {
-                    attenLabel = new Label();
-                    Controls.Add(attenLabel);
-                    attenLabel.Width = 20;
+                    label = new Label();
+                    Controls.Add(label);
+                    label.Width = 20;
                 }
             }
 
-            attenLabel = new MyLabel("RF Output", this);
-            attenLabel.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
-            attenLabel.Anchor = AnchorStyles.Right;
+            label = new MyLabel("RF Output", this);
+            label.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            label.Anchor = AnchorStyles.Right;
 
             for (int i = 0; i < 2; i++)
             {
@@ -88,15 +88,15 @@ namespace V5009CM
 
                 if (i == 0)
                 {
-                    attenLabel = new Label();
-                    Controls.Add(attenLabel);
-                    attenLabel.Width = 20;
+                    label = new Label();
+                    Controls.Add(label);
+                    label.Width = 20;
                 }
             }
 
-            attenLabel = new MyLabel("Synth Power", this);
-            attenLabel.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
-            attenLabel.Anchor = AnchorStyles.Right;
+            label = new MyLabel("Synth Power", this);
+            label.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
+            label.Anchor = AnchorStyles.Right;
 
             for (int i = 0; i < 2; i++)
             {
@@ -114,9 +114,9 @@ namespace V5009CM
 
                 if (i == 0)
                 {
-                    attenLabel = new Label();
-                    Controls.Add(attenLabel);
-                    attenLabel.Width = 20;
+                    label = new Label();
+                    Controls.Add(label);
+                    label.Width = 20;
                 }
             }
 
