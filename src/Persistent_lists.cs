@@ -322,7 +322,7 @@ internal class ListPanel : TableLayoutPanel
     }
   }
 
-  // called from alarm panel to update actual frequency readout
+  // called from RegReader (S1LI and S2LI lines) to update actual frequency readout
   public void updateList(int source, int rowNum, decimal actualFreq)
   {
     // source and rowNum are 1-based.

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.IO.Ports;
 
 /// <summary>
-/// Modal picker with one radio button per serial port name; PortIndex gives the index of the chosen
+/// Modal picker with one radio button per serial number; PortIndex gives the index of the chosen
 /// entry in the array passed in.
 /// </summary>
 class SerialNoDialog : Form
@@ -36,8 +36,8 @@ class SerialNoDialog : Form
             button.Text = serialNumbers[i];
             button.AutoSize = true;
         }
-        // Needs at least one port: with an empty array Controls[0] throws, so callers must not
-        // open the dialog with no ports.
+        // Needs at least one serial number: with an empty array Controls[0] throws, so callers
+        // must not open the dialog with none.
         RadioButton b = (RadioButton)groupPanel.Controls[0];
         b.Checked = true;
 

@@ -32,7 +32,7 @@ namespace V5009CM
             this.WriteRegisters = true;
         }
 
-        // Necessary to intersect the Enter Key to move to the next window
+        // Necessary to intercept the Enter Key to move to the next control
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
