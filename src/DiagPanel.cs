@@ -53,7 +53,7 @@ class DiagPanel : TableLayoutPanel {
         lbl.AutoSize = true;
         lbl.Anchor = AnchorStyles.Left | AnchorStyles.Right;
         lbl.TextAlign = ContentAlignment.MiddleCenter;
-        lbl.BackColor = Color.FromArgb(27, 47, 92);
+        lbl.BackColor = MainForm.labelColor;
         lbl.ForeColor = Color.White;
         lbl.Margin = new Padding(0, 0, 10, Font.Height);
 
